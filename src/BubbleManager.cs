@@ -591,7 +591,7 @@ public class BubbleManager : MonoBehaviour
         {
             _checkscore10000 = true;
             SA_Singleton<GooglePlayManager>.instance.reportAchievementById("YOUR_ACHIEVEMENT_ID_10000");
-            print("get 5000 score");
+            print("get 10000 score");
         }
     }
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class D
+{
+    public static void log(string format, params object[] args)
+    {
+        Debug.Log(string.Format(format, args));
+    }
+}
