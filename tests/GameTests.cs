@@ -59,7 +59,7 @@ public class GameTests
         Start(1);
         Assert.Equal(new[] { "-11-3344", "-2--334-", "----5566" }, Enumerable.Range(0, 3).Select(Row));
         Assert.Equal(14, Grid.Count);
-        Assert.Contains(Level.Shot().type, Grid.GetAllUniqueTypes());
+        Assert.Contains((char)('0' + (int)Level.Shot().type), Row(0) + Row(1) + Row(2));
         Assert.Equal("Score : 0", m.scoretext.text);
         Assert.Equal("High Score : 0", m.highscore.text);
     }
@@ -84,7 +84,10 @@ public class GameTests
     public void ThreeOfAColourGoAndWhatHungBelowDrops()
     {
         Start(1);
+        int balls = GameObject.FindGameObjectsWithTag("ball").Length;
         Fire(270, 800);
+        Level.Frames(120);
+        Assert.Equal(balls - 3, GameObject.FindGameObjectsWithTag("ball").Length);
         Assert.Equal(new[] { "----3344", "----334-" }, Enumerable.Range(0, 2).Select(Row));
         Assert.Equal("Score : 40", m.scoretext.text);
         Assert.Equal(40, m.HighScore);
