@@ -16,9 +16,10 @@ public class GameTests
     GUIText Timer { get { return GameObject.Find("TimerText").guiText; } }
     int Score { get { return (int)typeof(BubbleManager).GetField("score", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m); } }
 
-    void Start(int level, NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork)
+    void Start(int level, NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork, int highScore = 0)
     {
         Host.Reset();
+        PlayerPrefs.SetInt("HighScore", highScore);
         Application.internetReachability = reachability;
         Console.SetOut(output);
         Level.Build(level);
@@ -124,31 +125,25 @@ public class GameTests
     [Fact]
     public void ClearedBoardWinsWithStarsByScore()
     {
-        Start(0);
-        Fire(210, 800);
-        Fire(390, 800);
-        Assert.True(m.MenuWin.activeSelf);
-        Assert.True(m.Star3.activeSelf);
-        Assert.Equal(1, PlayerPrefs.GetInt("Level 0/star_3"));
-        Assert.Equal(1, PlayerPrefs.GetInt("Level 0/completed"));
-        Assert.Equal(160, PlayerPrefs.GetInt("HighScore"));
+        // 160 points: three stars as a new high score, one below a high score of 500.
+        foreach (int highScore in new[] { 0, 500 })
+        {
+            Start(0, highScore: highScore);
+            Fire(210, 800);
+            Fire(390, 800);
+            bool best = highScore < 160;
+            Assert.True(m.MenuWin.activeSelf);
+            Assert.True(m.Star1.activeSelf);
+            Assert.Equal(best, m.Star3.activeSelf);
+            Assert.Equal(best ? 1 : 0, PlayerPrefs.GetInt("Level 0/star_3"));
+            Assert.Equal(1, PlayerPrefs.GetInt("Level 0/completed"));
+            Assert.Equal(best ? 160 : highScore, PlayerPrefs.GetInt("HighScore"));
+        }
         Assert.Contains("interstitial", output.ToString());
         Level.Frames(110);
         Assert.Equal(1, Time.timeScale);
         Level.Frames(20);
         Assert.Equal(0, Time.timeScale);
-
-        // Below the high score: one star.
-        Host.Reset();
-        PlayerPrefs.SetInt("HighScore", 500);
-        Level.Build(0);
-        m = Level.manager;
-        Fire(210, 800);
-        Fire(390, 800);
-        Assert.True(m.Star1.activeSelf);
-        Assert.False(m.Star2.activeSelf);
-        Assert.Equal(0, PlayerPrefs.GetInt("Level 0/star_2"));
-        Assert.Equal(500, PlayerPrefs.GetInt("HighScore"));
     }
 
     [Fact]
