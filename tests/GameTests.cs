@@ -221,11 +221,10 @@ public class GameTests
     {
         int[] bonus = { 40, 50, 160, 200, 300, 500, 1000, 1000 };
         Index[] group = { new Index(0, 3), new Index(0, 4), new Index(0, 2), new Index(0, 5), new Index(0, 1), new Index(0, 6), new Index(0, 0), new Index(0, 7), new Index(1, 0), new Index(1, 5) };
-        float height = Mathf.Sqrt(3) * (G.rows - 1) * G.radius + 2 * G.radius;
-        LBRect rect = new LBRect(-G.cols * G.radius, -height / 2, 2 * G.cols * G.radius, height);
         for (int n = 4; n <= 11; n++)
         {
             Start(0);
+            LBRect rect = (LBRect)typeof(BubbleManager).GetField("_boundRect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m);
             Grid.Reset();
             foreach (Index index in group.Take(n - 1))
             {
