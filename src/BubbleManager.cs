@@ -303,10 +303,12 @@ public class BubbleManager : MonoBehaviour
     private float Minute;
     /// <summary>
     /// Seconds becomes exactly 0 only through the out-of-minutes branch below, never by counting
-    /// down. Stop relies on that exact value.
+    /// down. Stop relies on that exact value, and once it is reached the clock stands still, so the
+    /// loss is handled once.
     /// </summary>
     private void Clock()
     {
+        if (Minutes == 0 && Seconds == 0) return;
         if (Seconds <= 0)
         {
             Seconds = 59;
@@ -835,11 +837,12 @@ public class BubbleManager : MonoBehaviour
         {
             Index index = Misc.PositionToIndex(_boundRect, new Vector3(x, y));
 
-            // Bug fix: collides with others on the last row, which will result in the final position to not being available
+            // Bug fix: collides with others on the last row, which will result in the final position to not being available,
+            // so the round is lost here and the shot does not park.
             if (index.row + _compressorLevel == G.rows)
             {
                 loseCallback();
-                return new ParkingStateInfo(final, x, y, dx, dy);
+                return new ParkingStateInfo(false, x, y, dx, dy);
             }
 
             // The landing cell is taken, so the shot steps back along its path 2 units at a time
@@ -998,8 +1001,9 @@ public class BubbleManager : MonoBehaviour
         StartCoroutine (DungGame());
         Debug.Log("Lose Lv");
         MenuLose.SetActive(true);
-        // The score is reset on a loss.
+        // The score is reset on a loss, and a shot in flight stops.
         score = 0;
+        _fired = false;
     }
 
     /// <summary>

@@ -14,6 +14,7 @@ public class GameTests
     BubbleManager m;
     BubbleGrid Grid { get { return m.GetComponent<BubbleGrid>(); } }
     GUIText Timer { get { return GameObject.Find("TimerText").guiText; } }
+    int Logged(string line) { return output.ToString().Split(line).Length - 1; }
     int Score { get { return (int)typeof(BubbleManager).GetField("score", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m); } }
 
     void Start(int level, NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork, int highScore = 0)
@@ -116,7 +117,8 @@ public class GameTests
         m.Minutes = 0;
         int balls = GameObject.FindGameObjectsWithTag("ball").Length;
         Level.Frames(60 * 60);
-        Assert.Contains("Lose Clock!", output.ToString());
+        Assert.Equal(1, Logged("Lose Clock!"));
+        Assert.Equal(1, Logged("Lose Lv"));
         Assert.True(m.MenuLose.activeSelf);
         Assert.Empty(GameObject.FindGameObjectsWithTag("ball"));
         Assert.Equal(balls, Host.objects.Count(o => o.name == "enemy"));
@@ -153,8 +155,11 @@ public class GameTests
         Fire(390, 800);
         Assert.Equal(30, Score);
         Fire(90, 280, Bubble.Type.Color4);
+        Level.Frames(60);
         Assert.True(m.MenuLose.activeSelf);
         Assert.Equal(0, Score);
+        Assert.Equal(1, Logged("Lose Lv"));
+        Assert.False(m._fired);
     }
 
     [Fact]
