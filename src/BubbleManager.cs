@@ -355,7 +355,7 @@ public class BubbleManager : MonoBehaviour
             for (int i = 0; i < objs.Length; i++)
             {
                 Destroy(objs[i]);
-                GameObject bullet = (GameObject)Instantiate(Resources.Load("enemy"), transform.position, transform.rotation);
+                Instantiate(Resources.Load("enemy"), transform.position, transform.rotation);
             }
             loseCallback();
             return;
@@ -533,43 +533,43 @@ public class BubbleManager : MonoBehaviour
         {
             score = score + scorecombo4;
             Debug.Log("Score Combo 4");
-            GameObject bullet = (GameObject)Instantiate(Resources.Load("+40 Bonus"), transform.position, transform.rotation);
+            Instantiate(Resources.Load("+40 Bonus"), transform.position, transform.rotation);
         }
         if (bubbles.Count == 5)
         {
             score = score + scorecombo5;
             Debug.Log("Score Combo 5");
-            GameObject bullet = (GameObject)Instantiate(Resources.Load("+50 Bonus"), transform.position, transform.rotation);
+            Instantiate(Resources.Load("+50 Bonus"), transform.position, transform.rotation);
         }
         if (bubbles.Count == 6)
         {
             score = score + scorecombo6;
             Debug.Log("Score Combo 6");
-            GameObject bullet = (GameObject)Instantiate(Resources.Load("+160 Bonus"), transform.position, transform.rotation);
+            Instantiate(Resources.Load("+160 Bonus"), transform.position, transform.rotation);
         }
         if (bubbles.Count == 7)
         {
             score = score + scorecombo7;
             Debug.Log("Score Combo 7");
-            GameObject bullet = (GameObject)Instantiate(Resources.Load("+200 Bonus"), transform.position, transform.rotation);
+            Instantiate(Resources.Load("+200 Bonus"), transform.position, transform.rotation);
         }
         if (bubbles.Count == 8)
         {
             score = score + scorecombo8;
             Debug.Log("Score Combo 8");
-            GameObject bullet = (GameObject)Instantiate(Resources.Load("+300 Bonus"), transform.position, transform.rotation);
+            Instantiate(Resources.Load("+300 Bonus"), transform.position, transform.rotation);
         }
         if (bubbles.Count == 9)
         {
             score = score + scorecombo9;
             Debug.Log("Score Combo 9");
-            GameObject bullet = (GameObject)Instantiate(Resources.Load("+500 Bonus"), transform.position, transform.rotation);
+            Instantiate(Resources.Load("+500 Bonus"), transform.position, transform.rotation);
         }
         if (bubbles.Count >= 10)
         {
             score = score + scorecombo10;
             Debug.Log("Score Combo 10");
-            GameObject bullet = (GameObject)Instantiate(Resources.Load("+1000 Bonus"), transform.position, transform.rotation);
+            Instantiate(Resources.Load("+1000 Bonus"), transform.position, transform.rotation);
         }
         UpdateScore();
     }
@@ -611,8 +611,7 @@ public class BubbleManager : MonoBehaviour
     /// </summary>
     List<Index> GetChain(Index startIndex)
     {
-        Bubble shooter = _shooter;
-        Bubble.Type t = shooter.type;
+        Bubble.Type t = _shooter.type;
 
         List<Index> newBubbles = new List<Index>();
         ClearVisitedList();
