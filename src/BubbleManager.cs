@@ -73,7 +73,7 @@ public class BubbleManager : MonoBehaviour
     public bool _checkscore5000;
     public bool _checkscore10000;
 
-    string InterstitialUnityId = "YOUR_ADMOB_INTERSTITIAL_UNIT_ID";
+    string InterstitialUnitId = "YOUR_ADMOB_INTERSTITIAL_UNIT_ID";
 
     /// <summary>
     /// The ad controller outlives scenes, so it is initialised once; later loads only change the
@@ -83,14 +83,14 @@ public class BubbleManager : MonoBehaviour
     {
         if (SA_Singleton<AndroidAdMobController>.instance.IsInited)
         {
-            if (!SA_Singleton<AndroidAdMobController>.instance.InterstisialUnitId.Equals(InterstitialUnityId))
+            if (!SA_Singleton<AndroidAdMobController>.instance.InterstisialUnitId.Equals(InterstitialUnitId))
             {
-                SA_Singleton<AndroidAdMobController>.instance.SetInterstisialsUnitID(InterstitialUnityId);
+                SA_Singleton<AndroidAdMobController>.instance.SetInterstisialsUnitID(InterstitialUnitId);
             }
         }
         else
         {
-            SA_Singleton<AndroidAdMobController>.instance.Init(InterstitialUnityId);
+            SA_Singleton<AndroidAdMobController>.instance.Init(InterstitialUnitId);
         }
     }
 
