@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class Program
@@ -76,8 +77,7 @@ public static class Program
     {
         BubbleManager m = Level.manager;
         BubbleGrid grid = m.GetComponent<BubbleGrid>();
-        float top = (Mathf.Sqrt(3) * (G.rows - 1) + 2) * G.radius / 2;
-        int lowered = (int)Mathf.Round((top - m.compressor.transform.position.y) / (Mathf.Sqrt(3) * G.radius));
+        int lowered = (int)typeof(BubbleManager).GetField("_compressorLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m);
         for (int row = 0; row < lowered; row++) Console.WriteLine(string.Concat(Enumerable.Repeat("= ", G.cols)));
         for (int row = 0; row < G.rows; row++)
             Console.WriteLine((row % 2 == 1 ? " " : "") + string.Join(" ", Enumerable.Range(0, G.cols - row % 2).Select(col => Cell(grid.Get(row, col)))));
